@@ -12,6 +12,7 @@ public class BuildingProcessManager : MonoBehaviour
 {
     [SerializeField] private Camera cam;
     private bool detailIsChosen;
+    private bool detailIsMoving;
     private bool curDetailIsFree = true;
     private GameObject currentDetail;
     private int currentSectionIndex;
@@ -70,6 +71,7 @@ public class BuildingProcessManager : MonoBehaviour
         detailIsChosen = false;
         curDetailIsFree = true;
         uiManager.ResetAll();
+        drawGhost.DestroyGhost();
         score = 0;
         navButtons.SetActive(false);
     }
@@ -179,13 +181,13 @@ public class BuildingProcessManager : MonoBehaviour
 
     private void PickingDetail(GameObject detail)
     {
-        if (detailIsChosen)
+        if (detailIsChosen || detailIsMoving)
         {
             return;
         }
 
         // A free part first moves to a free position. PickedDetail runs only in the callback, so
-        // detailIsChosen stays false until the move completes.
+        // detailIsChosen stays false until the move completes, and no other part is picked meanwhile.
         if (currentManager.IsPickingFreeDetail(detail))
         {
             PickFreeDetail(detail);
@@ -200,6 +202,7 @@ public class BuildingProcessManager : MonoBehaviour
     private void PickFreeDetail(GameObject detail)
     {
         curDetailIsFree = true;
+        detailIsMoving = true;
         currentManager.GetToFreePosition(detail, () => PickedDetail(detail));
     }
 
@@ -213,6 +216,7 @@ public class BuildingProcessManager : MonoBehaviour
 
     private void PickedDetail(GameObject detail)
     {
+        detailIsMoving = false;
         detailIsChosen = true;
         currentDetail = detail;
         // Every pickable part needs an Outline component, or this line throws.

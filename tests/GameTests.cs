@@ -92,9 +92,11 @@ public class GameTests
     public void BuildingTheTableEndsInSuccess()
     {
         BuildingManager table = Open();
+        Play("click TableTop", "click LegLeft");
         GameObject top = Pick(table, "TableTop");
         Near(Find("TableFree").transform.position, top.transform.position);
         Assert.True(top.GetComponent<Outline>().enabled);
+        Assert.False(Find("LegLeft").GetComponent<Outline>().enabled);
         Assert.NotNull(Find("NavButtons"));
         Assert.NotNull(Find("LegLeftSlot"));
         Play("point TableTopSlot");
@@ -186,6 +188,9 @@ public class GameTests
         Near(Find("TableTopStart").transform.position, top.transform.position);
         Assert.True(top.GetComponent<BoxCollider>().enabled);
         Assert.Equal(0, Progress);
+        Pick(table, "TableTop");
+        Play("point TableTopSlot", "button Restart", "wait 1");
+        Assert.Null(Find("TableTop(Clone)"));
         Play("button Finish");
         Assert.NotNull(Find("BuildFailure"));
         Assert.Equal(1, Find("BuildingCamera").GetComponent<BuildingProcessManager>().failedFurniture);
