@@ -279,7 +279,7 @@ public class BuildingProcessManager : MonoBehaviour
     {
         score++;
         // Progress is a fraction of the maximum. For example, 3 placed out of 8 gives 0.375.
-        uiManager.UpdateScore(((float)score / (float)currentManager.GetMaxDetails()));
+        uiManager.UpdateScore((float)score / currentManager.GetMaxDetails());
 
         if (score == currentManager.GetMaxDetails())
         {

@@ -38,7 +38,7 @@ public class DrawGhost : MonoBehaviour
         detail.GetComponent<Outline>().enabled = true;
         // The clone has no parent, so giving it the original's world scale as localScale keeps its
         // size the same.
-        currentGhost.transform.localScale = detail.transform.lossyScale * 1f;
+        currentGhost.transform.localScale = detail.transform.lossyScale;
         currentGhost.SetActive(false);
 
         foreach(Renderer obj in currentGhost.GetComponentsInChildren<Renderer>())
