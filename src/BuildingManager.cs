@@ -40,9 +40,9 @@ public class BuildingManager : MonoBehaviour
         isPositionAvailable = new List<bool[]>();
         detailColliderDict = new Dictionary<GameObject, (int, int)>();
         int count;
-        for (int sceneIndex = 0; sceneIndex < detailsList.Count; sceneIndex++)
+        for (int sectionIndex = 0; sectionIndex < detailsList.Count; sectionIndex++)
         {
-            count = detailsList[sceneIndex].details.Length;
+            count = detailsList[sectionIndex].details.Length;
             completePositions.Add(new Vector3[count]);
             completeRotations.Add(new Quaternion[count]);
             isPositionAvailable.Add(new bool[count]);
@@ -52,20 +52,20 @@ public class BuildingManager : MonoBehaviour
             {
                 detailsNum++;
                 //сохранение финального местоположения детали
-                completePositions[sceneIndex][i] = detailsList[sceneIndex].details[i].transform.position;
+                completePositions[sectionIndex][i] = detailsList[sectionIndex].details[i].transform.position;
                 //сохранение финального поворота детали
-                completeRotations[sceneIndex][i] = detailsList[sceneIndex].details[i].transform.rotation;
+                completeRotations[sectionIndex][i] = detailsList[sectionIndex].details[i].transform.rotation;
                 //делаем на этом месте возможным поставить
-                isPositionAvailable[sceneIndex][i] = true;
+                isPositionAvailable[sectionIndex][i] = true;
                 //установить деталь на исходную позицию
-                detailsList[sceneIndex].details[i].transform.position = startingPositions[sceneIndex].details[i].transform.position;
-                detailsList[sceneIndex].details[i].transform.rotation = startingPositions[sceneIndex].details[i].transform.rotation;
-                detailsList[sceneIndex].details[i].transform.localScale = startingPositions[sceneIndex].details[i].transform.localScale;
+                detailsList[sectionIndex].details[i].transform.position = startingPositions[sectionIndex].details[i].transform.position;
+                detailsList[sectionIndex].details[i].transform.rotation = startingPositions[sectionIndex].details[i].transform.rotation;
+                detailsList[sectionIndex].details[i].transform.localScale = startingPositions[sectionIndex].details[i].transform.localScale;
                 //выключить выбор на данном collider
-                collidersList[sceneIndex].details[i].SetActive(false);
+                collidersList[sectionIndex].details[i].SetActive(false);
                 // Outlines are added once here and only toggled afterwards, which Restart relies
                 // on.
-                Outline outline = detailsList[sceneIndex].details[i].AddComponent<Outline>();
+                Outline outline = detailsList[sectionIndex].details[i].AddComponent<Outline>();
                 outline.OutlineMode = Outline.Mode.OutlineAll;
                 outline.OutlineColor = outlineColor;
                 outline.OutlineWidth = outlineWidth;
@@ -102,24 +102,24 @@ public class BuildingManager : MonoBehaviour
     public void Restart()
     {
         detailColliderDict.Clear();
-        for (int sceneIndex = 0; sceneIndex < detailsList.Count; sceneIndex++)
+        for (int sectionIndex = 0; sectionIndex < detailsList.Count; sectionIndex++)
         {
-            int count = detailsList[sceneIndex].details.Length;
+            int count = detailsList[sectionIndex].details.Length;
             for (int i = 0; i < count; i++)
             {
                 //делаем на этом месте возможным поставить
-                isPositionAvailable[sceneIndex][i] = true;
+                isPositionAvailable[sectionIndex][i] = true;
                 //установить деталь на исходную позицию
-                detailsList[sceneIndex].details[i].transform.position = startingPositions[sceneIndex].details[i].transform.position;
-                detailsList[sceneIndex].details[i].transform.rotation = startingPositions[sceneIndex].details[i].transform.rotation;
-                detailsList[sceneIndex].details[i].transform.localScale = startingPositions[sceneIndex].details[i].transform.localScale;
+                detailsList[sectionIndex].details[i].transform.position = startingPositions[sectionIndex].details[i].transform.position;
+                detailsList[sectionIndex].details[i].transform.rotation = startingPositions[sectionIndex].details[i].transform.rotation;
+                detailsList[sectionIndex].details[i].transform.localScale = startingPositions[sectionIndex].details[i].transform.localScale;
                 //выключить выбор на данном collider
-                collidersList[sceneIndex].details[i].SetActive(false);
+                collidersList[sectionIndex].details[i].SetActive(false);
 
-                detailsList[sceneIndex].details[i].GetComponent<Outline>().enabled = false;
+                detailsList[sectionIndex].details[i].GetComponent<Outline>().enabled = false;
                 // This re-enables the BoxCollider that a correct placement disables. Finished
                 // poses from Awake are kept.
-                detailsList[sceneIndex].details[i].GetComponent<BoxCollider>().enabled = true;
+                detailsList[sectionIndex].details[i].GetComponent<BoxCollider>().enabled = true;
             }
         }
 
@@ -238,7 +238,7 @@ public class BuildingManager : MonoBehaviour
         // Slot index and piece index come from separate lookups. The piece only counts as correct
         // when they match or share a similarity group.
         int hitDetailIndex = FindSecondIndexByHitbox(Index, hitCollider);
-        int CurrentDetail = FindSecondIndexByDetail(Index, detail);
+        int currentDetailIndex = FindSecondIndexByDetail(Index, detail);
         if (!isPositionAvailable[Index][hitDetailIndex])
         {
             Debug.LogError("Хитбокс занят!");
@@ -252,7 +252,7 @@ public class BuildingManager : MonoBehaviour
         collidersList[Index].details[hitDetailIndex].SetActive(false);
 
         //проверка правильности детали
-        if (CheckCorrectPositionByIndexes(Index, hitDetailIndex, CurrentDetail) && CheckCorrectRotationByIndex(Index, hitDetailIndex, detail))
+        if (CheckCorrectPositionByIndexes(Index, hitDetailIndex, currentDetailIndex) && CheckCorrectRotationByIndex(Index, hitDetailIndex, detail))
         {
             // Correctly placed pieces cannot be picked again, so only wrong ones stay interactive.
             detail.GetComponent<BoxCollider>().enabled = false;//если правильно выключаем коллайдер, чтобы можно было узнать, где ошибка 
@@ -279,11 +279,11 @@ public class BuildingManager : MonoBehaviour
 
     public void FreePosition(GameObject detail)
     {
-        if (detailColliderDict.TryGetValue(detail, out (int sectionIndex, int detailIndex) indexes))
+        if (detailColliderDict.TryGetValue(detail, out (int sectionIndex, int colliderIndex) indexes))
         {
             // This reopens the slot but leaves its collider object inactive until TurnOnColliders
             // runs.
-            isPositionAvailable[indexes.sectionIndex][indexes.detailIndex] = true;
+            isPositionAvailable[indexes.sectionIndex][indexes.colliderIndex] = true;
             detailColliderDict.Remove(detail);
             Debug.Log("место освободилось");
         }
@@ -305,13 +305,13 @@ public class BuildingManager : MonoBehaviour
     {
         int currentindex = FindSecondIndexByDetail(i, detail);
 
-        if (detailColliderDict.TryGetValue(detail, out (int sectionIndex, int detailIndex) indexes))
+        if (detailColliderDict.TryGetValue(detail, out (int sectionIndex, int colliderIndex) indexes))
         {
-            if (!CheckCorrectPositionByIndexes(i, currentindex, indexes.detailIndex))
+            if (!CheckCorrectPositionByIndexes(i, currentindex, indexes.colliderIndex))
             {
                 return false;
             }
-            if (CheckCorrectRotationByIndex(i, indexes.detailIndex, detail))
+            if (CheckCorrectRotationByIndex(i, indexes.colliderIndex, detail))
             {
                 detail.GetComponent<BoxCollider>().enabled = false;
                 return true;
@@ -352,8 +352,8 @@ public class BuildingManager : MonoBehaviour
             return true;
         }
 
-        bool b1 = false;
-        bool b2 = false;
+        bool detailInGroup = false;
+        bool colliderInGroup = false;
         // The first group holding either index decides: both in it means true, only one means
         // false. Without such a group the result is false.
         for (int groupIndex = 0; groupIndex < similarDetailsIndexes[sectionIndex].Count; groupIndex++)
@@ -362,18 +362,18 @@ public class BuildingManager : MonoBehaviour
             {
                 if (similarDetailsIndexes[sectionIndex][groupIndex][i] == detailIndex)
                 {
-                    b1 = true;
+                    detailInGroup = true;
                 }
                 else if (similarDetailsIndexes[sectionIndex][groupIndex][i] == colliderIndex)
                 {
-                    b2 = true;
+                    colliderInGroup = true;
                 }
             }
-            if (b1 != b2) // одного нет в группе => не подходит
+            if (detailInGroup != colliderInGroup) // одного нет в группе => не подходит
             {
                 return false;
             }
-            else if (b2 & b1) // все в группе => подходит
+            else if (colliderInGroup & detailInGroup) // все в группе => подходит
             {
                 return true;
             }
