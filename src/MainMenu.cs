@@ -69,13 +69,13 @@ public class MainMenu : MonoBehaviour
         }
     }
 
-    public void ScreenClose(bool showCursor = false)
+    public void ScreenClose(bool lockCursor = false)
     {
         noScreen.SetActive(true);
         screen.SetActive(false);
         isScreenOpen = false;
 
-        if (showCursor)
+        if (lockCursor)
         {
             Cursor.visible = false;
             Cursor.lockState = CursorLockMode.Locked;
